@@ -84,6 +84,12 @@ namespace AppAttribute
             public const string IconPath = "pack://application:,,,/AppAttribute;component/Resource/AppMainIcon.ico";
             public static BitmapImage Icon;
             internal static ChamongoFeedback instance;
+            static ChamongoFeedback()
+            {
+                Prepare();
+                // Shares Chamongo's loaded icon object, as ChamongoDeploy does.
+                Icon = AppInfo.Chamongo.Icon;
+            }
             internal static void Prepare() { }
             internal static bool IsAvailable() => true;
             internal static ChamongoFeedback GetInstance() => null;

@@ -305,10 +305,10 @@ namespace Sqlite
                 // offset are formatted into the text, not bound as parameters.
                 _sql = string.Format("select * from (select rowid as personid,* from {0} as t order by personid desc) as t limit {1} offset {2}", tablename, pagesize, (pageindex - 1) * pagesize);
                 DataSet ds = this.ExecuteDataset(_sql, _param);
-                // Integer division plus one, so 25 rows at pagesize 10 gives 3 pages and 20 rows
-                // gives 3 as well. A pagesize of 0 throws DivideByZeroException here, after both
-                // queries have already run.
-                pagecount = revertcount / pagesize + 1;
+                // Division rounded up, so 25 rows at pagesize 10 gives 3 pages, 20 rows gives 2
+                // and an empty table still 1. A pagesize of 0 throws DivideByZeroException here,
+                // after both queries have already run.
+                pagecount = Math.Max(1, (revertcount + pagesize - 1) / pagesize);
                 return ds;
             }
             finally

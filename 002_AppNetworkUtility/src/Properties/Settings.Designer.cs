@@ -11,6 +11,6 @@ namespace AppNetworkUtility.Properties {
             defaultInstance = ((Settings)(global::System.Configuration.ApplicationSettingsBase.Synchronized(new Settings())));
         }
         
-        public static Settings Default { get; }
+        public static Settings Default { get { return defaultInstance; } }
     }
 }
