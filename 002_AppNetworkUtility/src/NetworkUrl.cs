@@ -1,3 +1,6 @@
+using System;
+using System.Text;
+using System.Text.RegularExpressions;
 using System.Web;
 
 namespace AppNetworkUtility
@@ -68,7 +71,22 @@ namespace AppNetworkUtility
         /// <returns></returns>
         public static UrlType GetUrlType(string url)
         {
-            return UrlType.Unknow;
+            // 文本中第一个出现的协议决定类型，前后的空白和乱码不影响判断
+            Match match = Regex.Match(url ?? "", @"magnet:\?|[a-z][a-z0-9+.\-]*://", RegexOptions.IgnoreCase);
+            if (!match.Success)
+                return UrlType.Unknow;
+            switch (match.Value.ToLowerInvariant())
+            {
+                case "http://": return UrlType.HTTP;
+                case "https://": return UrlType.HTTPS;
+                case "ftp://": return UrlType.FTP;
+                case "sftp://": return UrlType.SFTP;
+                case "magnet:?": return UrlType.Magnet;
+                case "thunder://": return UrlType.Thunder;
+                case "flashget://": return UrlType.Flashget;
+                case "qqdl://": return UrlType.QQdl;
+                default: return UrlType.Other;
+            }
         }
 
         /// <summary>
@@ -78,7 +96,16 @@ namespace AppNetworkUtility
         /// <returns></returns>
         public static string GetUrlFilename(string url)
         {
-            return null;
+            string link = url.Trim();
+            int start = link.IndexOf("://");
+            if (start < 0)
+                return "";
+            // 去掉协议、查询与片段，主机后没有路径即为目录
+            link = link.Substring(start + 3).Split('?', '#')[0];
+            if (link.IndexOf('/') < 0)
+                return "";
+            // 路径中的 + 是字符本身，不是空格
+            return HttpUtility.UrlDecode(link.Substring(link.LastIndexOf('/') + 1).Replace("+", "%2B"));
         }
 
         /// <summary>
@@ -94,7 +121,7 @@ namespace AppNetworkUtility
             /// <returns>正常下载 URL</returns>
             public static string ThunderToReal(string url)
             {
-                return null;
+                return Unwrap(url, "thunder://", "AA", "ZZ");
             }
 
             /// <summary>
@@ -104,7 +131,7 @@ namespace AppNetworkUtility
             /// <returns>正常下载 URL</returns>
             public static string FlashgetToReal(string url)
             {
-                return null;
+                return Unwrap(url, "flashget://", "[FLASHGET]", "[FLASHGET]");
             }
 
             /// <summary>
@@ -114,7 +141,28 @@ namespace AppNetworkUtility
             /// <returns>正常下载 URL</returns>
             public static string QQdlToReal(string url)
             {
-                return null;
+                return Unwrap(url, "qqdl://", "", "");
+            }
+
+            /// <summary>
+            ///     解码 协议 + Base64(头 + 链接 + 尾) 形式的 URL（其后可跟 &amp; 与其他内容），不是此形式则原样返回
+            /// </summary>
+            private static string Unwrap(string url, string scheme, string head, string tail)
+            {
+                string link = url.Trim();
+                if (link.StartsWith(scheme, StringComparison.OrdinalIgnoreCase))
+                {
+                    try
+                    {
+                        string real = Encoding.UTF8.GetString(Convert.FromBase64String(link.Substring(scheme.Length).Split('&')[0]));
+                        if (real.Length >= head.Length + tail.Length && real.StartsWith(head) && real.EndsWith(tail))
+                            return real.Substring(head.Length, real.Length - head.Length - tail.Length);
+                    }
+                    catch (FormatException)
+                    {
+                    }
+                }
+                return url;
             }
         }
     }
