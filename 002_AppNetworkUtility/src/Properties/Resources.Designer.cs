@@ -12,6 +12,8 @@ namespace AppNetworkUtility.Properties
     [global::System.Runtime.CompilerServices.CompilerGeneratedAttribute()]
     internal class Resources
     {
+        private static global::System.Resources.ResourceManager resourceMan;
+
         internal Resources()
         {
         }
@@ -20,7 +22,18 @@ namespace AppNetworkUtility.Properties
         ///   返回此类使用的缓存的 ResourceManager 实例。
         /// </summary>
         [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
-        internal static global::System.Resources.ResourceManager ResourceManager { get; }
+        internal static global::System.Resources.ResourceManager ResourceManager
+        {
+            get
+            {
+                if (object.ReferenceEquals(resourceMan, null))
+                {
+                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("AppNetworkUtility.Properties.Resources", typeof(Resources).Assembly);
+                    resourceMan = temp;
+                }
+                return resourceMan;
+            }
+        }
 
         /// <summary>
         ///   使用此强类型资源类，为所有资源查找
@@ -28,5 +41,17 @@ namespace AppNetworkUtility.Properties
         /// </summary>
         [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
         internal static global::System.Globalization.CultureInfo Culture { get; set; }
+
+        /// <summary>
+        ///   查找 System.Byte[] 类型的本地化资源。
+        /// </summary>
+        internal static byte[] qqwry
+        {
+            get
+            {
+                object obj = ResourceManager.GetObject("qqwry", Culture);
+                return ((byte[])(obj));
+            }
+        }
     }
 }
