@@ -72,6 +72,29 @@ public class SqliteCoreTests : IDisposable
     }
 
     [Fact]
+    public void PagerCountsAndPagesOnlyTheFilteredRows()
+    {
+        Insert(25);
+        db.ExecuteNonQuery("insert into link values ('ftp://a/1', 'FTP')");
+        int pagecount = 0;
+        var page = db.ExecutePager(ref pagecount, 1, 10, "where t.kind = @kind", "link", new Dictionary<string, string> { ["kind"] = "FTP" }).Tables[0];
+        Assert.Equal(1, pagecount);
+        Assert.Equal("ftp://a/1", Assert.Single(page.Select())["url"]);
+    }
+
+    [Fact]
+    public void QueriesKeepOneConnectionOpen()
+    {
+        Insert(5);
+        db.ExecuteDataTable("select * from link");
+        int open = 0;
+        foreach (string fd in Directory.GetFiles("/proc/self/fd"))
+            if (new FileInfo(fd).LinkTarget == path)
+                open++;
+        Assert.Equal(1, open);
+    }
+
+    [Fact]
     public void ResetOpensTheChangedDataSource()
     {
         string other = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".sqlite");

@@ -32,8 +32,8 @@ namespace Sqlite
         /// </summary>
         public string DataSource
         {
-            // Changing the path affects only connections opened afterwards; an already open
-            // connection keeps its file.
+            // Changing the path takes effect when ResetDataBass opens a new connection; the open
+            // connection keeps its file until then.
             set { _dataSource = value; }
             get { return _dataSource; }
         }
@@ -44,6 +44,7 @@ namespace Sqlite
         /// <returns></returns>
         private bool ConnectDataBase()
         {
+            if (_SqlConn != null) return true;
             _SqlConn = new SQLiteConnection("data source=" + _dataSource);
             _SqlConn.Open();
             return true;
@@ -129,10 +130,9 @@ namespace Sqlite
             rwlCache.EnterWriteLock();
             try
             {
-                // A new connection replaces _SqlConn on every call, and the command binds to that
-                // fresh connection.
+                // The open connection in _SqlConn is reused; one is opened only when there is none.
                 ConnectDataBase();
-                SQLiteCommand _SqlCom = new SQLiteCommand();
+                using SQLiteCommand _SqlCom = new SQLiteCommand();
                 _SqlCom.Connection = _SqlConn;
                 CreateCom(_SqlCom, _sql, _param);
                 int _count = _SqlCom.ExecuteNonQuery();
@@ -156,10 +156,10 @@ namespace Sqlite
             try
             {
                 ConnectDataBase();
-                SQLiteCommand _SqlCom = new SQLiteCommand();
+                using SQLiteCommand _SqlCom = new SQLiteCommand();
                 _SqlCom.Connection = _SqlConn;
                 CreateCom(_SqlCom, _sql, _param);
-                SQLiteDataAdapter sda = new SQLiteDataAdapter(_SqlCom);
+                using SQLiteDataAdapter sda = new SQLiteDataAdapter(_SqlCom);
                 DataSet ds = new DataSet();
 
                 sda.Fill(ds);
@@ -183,10 +183,10 @@ namespace Sqlite
             try
             {
                 ConnectDataBase();
-                SQLiteCommand _SqlCom = new SQLiteCommand();
+                using SQLiteCommand _SqlCom = new SQLiteCommand();
                 _SqlCom.Connection = _SqlConn;
                 CreateCom(_SqlCom, _sql, _param);
-                SQLiteDataAdapter sda = new SQLiteDataAdapter(_SqlCom);
+                using SQLiteDataAdapter sda = new SQLiteDataAdapter(_SqlCom);
                 DataSet ds = new DataSet();
 
                 sda.Fill(ds);
@@ -212,10 +212,10 @@ namespace Sqlite
             try
             {
                 ConnectDataBase();
-                SQLiteCommand _SqlCom = new SQLiteCommand();
+                using SQLiteCommand _SqlCom = new SQLiteCommand();
                 _SqlCom.Connection = _SqlConn;
                 CreateCom(_SqlCom, _sql, _param);
-                SQLiteDataAdapter sda = new SQLiteDataAdapter(_SqlCom);
+                using SQLiteDataAdapter sda = new SQLiteDataAdapter(_SqlCom);
                 DataSet ds = new DataSet();
 
                 sda.Fill(ds);
@@ -267,7 +267,7 @@ namespace Sqlite
             try
             {
                 ConnectDataBase();
-                SQLiteCommand _SqlCom = new SQLiteCommand();
+                using SQLiteCommand _SqlCom = new SQLiteCommand();
                 _SqlCom.Connection = _SqlConn;
                 CreateCom(_SqlCom, _sql, _param);
                 Object obj = _SqlCom.ExecuteScalar();
@@ -295,16 +295,16 @@ namespace Sqlite
             rwlCache.EnterWriteLock();
             try
             {
-                _sql = string.Format("select count(1) from {0} as t", tablename);
-                object o = this.ExecuteScalar(_sql, _param);
+                // _sql is the caller's clause after the table (alias t), such as "where t.kind =
+                // @kind", and filters both the count and the page; null or empty takes every row.
+                object o = this.ExecuteScalar(string.Format("select count(1) from {0} as t {1}", tablename, _sql), _param);
                 // The count comes back as an object and goes through its string form, so a
                 // non-numeric or null result throws here.
                 int revertcount = int.Parse(o.ToString());
                 // Rows are numbered by rowid, newest first, and the page offset is (pageindex - 1)
-                // * pagesize, so pageindex 3 with pagesize 10 skips 20 rows. Table name, size and
-                // offset are formatted into the text, not bound as parameters.
-                _sql = string.Format("select * from (select rowid as personid,* from {0} as t order by personid desc) as t limit {1} offset {2}", tablename, pagesize, (pageindex - 1) * pagesize);
-                DataSet ds = this.ExecuteDataset(_sql, _param);
+                // * pagesize, so pageindex 3 with pagesize 10 skips 20 rows. Table name, clause, size
+                // and offset are formatted into the text, not bound as parameters.
+                DataSet ds = this.ExecuteDataset(string.Format("select * from (select rowid as personid,* from {0} as t {3} order by personid desc) as t limit {1} offset {2}", tablename, pagesize, (pageindex - 1) * pagesize, _sql), _param);
                 // Division rounded up, so 25 rows at pagesize 10 gives 3 pages, 20 rows gives 2
                 // and an empty table still 1. A pagesize of 0 throws DivideByZeroException here,
                 // after both queries have already run.
