@@ -71,7 +71,7 @@ namespace AppAttribute
                 // Reading Chamongo.Icon runs Chamongo's static constructor if it has not run yet,
                 // so this field refers to the same BitmapImage object rather than a second decode
                 // of IconPath.
-                Icon = AppInfo.Chamongo.Icon; ;
+                Icon = AppInfo.Chamongo.Icon;
             }
             internal static void Prepare() { }
             internal static bool IsAvailable() => true;
@@ -105,7 +105,7 @@ namespace AppAttribute
             {
                 Prepare();
                 // Shares Chamongo's loaded icon object, as ChamongoDeploy does.
-                Icon = AppInfo.Chamongo.Icon; ;
+                Icon = AppInfo.Chamongo.Icon;
             }
             internal static void Prepare() { }
             internal static bool IsAvailable() => true;
@@ -121,7 +121,7 @@ namespace AppAttribute
             static ChamongoUtility()
             {
                 // Shares Chamongo's loaded icon object; this class has no Prepare step before it.
-                Icon = AppInfo.Chamongo.Icon; ;
+                Icon = AppInfo.Chamongo.Icon;
             }
             internal static bool IsAvailable() => true;
             internal static ChamongoUtility GetInstance() => null;

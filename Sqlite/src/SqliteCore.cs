@@ -135,8 +135,7 @@ namespace Sqlite
                 using SQLiteCommand _SqlCom = new SQLiteCommand();
                 _SqlCom.Connection = _SqlConn;
                 CreateCom(_SqlCom, _sql, _param);
-                int _count = _SqlCom.ExecuteNonQuery();
-                return _count;
+                return _SqlCom.ExecuteNonQuery();
             }
             finally
             {
@@ -246,8 +245,7 @@ namespace Sqlite
                 CreateCom(_SqlCom, _sql, _param);
                 // The lock is released as soon as this method returns, while the caller still
                 // reads from the returned reader on the shared connection.
-                SQLiteDataReader rdr = _SqlCom.ExecuteReader();
-                return rdr;
+                return _SqlCom.ExecuteReader();
             }
             finally
             {
@@ -270,8 +268,7 @@ namespace Sqlite
                 using SQLiteCommand _SqlCom = new SQLiteCommand();
                 _SqlCom.Connection = _SqlConn;
                 CreateCom(_SqlCom, _sql, _param);
-                Object obj = _SqlCom.ExecuteScalar();
-                return obj;
+                return _SqlCom.ExecuteScalar();
             }
             finally
             {
@@ -300,7 +297,7 @@ namespace Sqlite
                 object o = this.ExecuteScalar(string.Format("select count(1) from {0} as t {1}", tablename, _sql), _param);
                 // The count comes back as an object and goes through its string form, so a
                 // non-numeric or null result throws here.
-                int revertcount = int.Parse(o.ToString());
+                int rowcount = int.Parse(o.ToString());
                 // Rows are numbered by rowid, newest first, and the page offset is (pageindex - 1)
                 // * pagesize, so pageindex 3 with pagesize 10 skips 20 rows. Table name, clause, size
                 // and offset are formatted into the text, not bound as parameters.
@@ -308,7 +305,7 @@ namespace Sqlite
                 // Division rounded up, so 25 rows at pagesize 10 gives 3 pages, 20 rows gives 2
                 // and an empty table still 1. A pagesize of 0 throws DivideByZeroException here,
                 // after both queries have already run.
-                pagecount = Math.Max(1, (revertcount + pagesize - 1) / pagesize);
+                pagecount = Math.Max(1, (rowcount + pagesize - 1) / pagesize);
                 return ds;
             }
             finally
